@@ -49,6 +49,7 @@ namespace Dravilor.Biometria
             {
                 notifyIcon.BalloonTipText = "Não foi possível iniciar a aplicação.";
                 notifyIcon.ShowBalloonTip(20);
+                Application.DoEvents();
                 Thread.Sleep(10000);
                 Exit(this, null);
                 return;
@@ -115,8 +116,8 @@ namespace Dravilor.Biometria
             if (FingerBioFlex == null)
             {
                 FingerBioFlex = new FormBioFlex(this);
-                instancia = FingerBioFlex;
             }
+            instancia = FingerBioFlex;
             notifyIcon.ShowBalloonTip(20);
 
             if (FingerBioFlex.Visible)

@@ -1,0 +1,9 @@
+namespace Dravilor.Biometria.FingerPrint
+{
+    public class FormBioFlex : FormLeitor
+    {
+        public FormBioFlex(DravilorBiometriaContext contexto) : base(contexto, "BioFlex")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dravilor.Biometria.FingerPrint
+{
+    public class FormDigitalPersona : FormLeitor
+    {
+        public FormDigitalPersona(DravilorBiometriaContext contexto) : base(contexto, "DigitalPersona")
+        {
+        }
+    }
+}
