@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Net.Sockets;
 using System.Security.Cryptography;
+using System.Runtime.CompilerServices;
 using Dravilor.Biometria.FingerPrint;
 using System.Configuration;
 using Dravilor.Biometria.Properties;
@@ -45,13 +46,12 @@ namespace Dravilor.Biometria
             int porta = 2012;
             if (!int.TryParse(ConfigurationManager.AppSettings["porta"], out porta))
                 porta = 2012;
-            if (!appServer.Setup(porta))
+            if (!appServer.Setup("127.0.0.1", porta))
             {
                 notifyIcon.BalloonTipText = "Não foi possível iniciar a aplicação.";
                 notifyIcon.ShowBalloonTip(20);
-                Application.DoEvents();
-                Thread.Sleep(10000);
-                Exit(this, null);
+                var espera = new System.Windows.Forms.Timer() { Interval = 10000, Enabled = true };
+                espera.Tick += new EventHandler(Exit);
                 return;
             }
 
@@ -61,6 +61,8 @@ namespace Dravilor.Biometria
 
         void ShowForm(object sender, EventArgs e)
         {
+            if (instancia == null)
+                return;
             if (typeof(Dravilor.Biometria.FingerPrint.FormGriaule) == instancia.GetType())
             {
                 ((Dravilor.Biometria.FingerPrint.FormGriaule)instancia).SetActivate();
@@ -90,6 +92,7 @@ namespace Dravilor.Biometria
                 FingerGriaule.Activate();
                 FingerGriaule.SetTipoFMD(this.tipoFMD);
                 FingerGriaule.ShowDialog();
+                FingerGriaule.Dispose();
             }
         }
 
@@ -108,6 +111,7 @@ namespace Dravilor.Biometria
                 FingerDigitalPersona.Activate();
                 FingerDigitalPersona.SetTipoFMD(this.tipoFMD);
                 FingerDigitalPersona.ShowDialog();
+                FingerDigitalPersona.Dispose();
             }
         }
 
@@ -139,6 +143,7 @@ namespace Dravilor.Biometria
             Application.Exit();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         void appServer_NewMessageReceived(SuperWebSocket.WebSocketSession session, string message)
         {
             this.HashDigital = string.Empty;

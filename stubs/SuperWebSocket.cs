@@ -16,11 +16,11 @@ namespace SuperWebSocket
 
         public event SuperSocket.SocketBase.SessionHandler<WebSocketSession, string> NewMessageReceived;
 
-        public bool Setup(int porta)
+        public bool Setup(string ip, int porta)
         {
             try
             {
-                servidor = new WebSocketSharp.Server.WebSocketServer(porta);
+                servidor = new WebSocketSharp.Server.WebSocketServer(System.Net.IPAddress.Parse(ip), porta);
             }
             catch (ArgumentOutOfRangeException)
             {

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Reflection;
 using System.Text;
@@ -32,11 +36,11 @@ namespace Dravilor.Biometria.Tests
             return typeof(DravilorBiometriaContext).GetField(nome, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(contexto);
         }
 
-        private static string Enviar(string mensagem)
+        private static string Enviar(string mensagem, string maquina = "localhost")
         {
             using (var cliente = new ClientWebSocket())
             {
-                cliente.ConnectAsync(new Uri("ws://localhost:2012/"), CancellationToken.None).GetAwaiter().GetResult();
+                cliente.ConnectAsync(new Uri("ws://" + maquina + ":2012/"), CancellationToken.None).GetAwaiter().GetResult();
                 cliente.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(mensagem)), WebSocketMessageType.Text, true, CancellationToken.None).GetAwaiter().GetResult();
                 var resposta = new byte[1024];
                 var recebido = cliente.ReceiveAsync(new ArraySegment<byte>(resposta), new CancellationTokenSource(10000).Token).GetAwaiter().GetResult();
@@ -56,6 +60,13 @@ namespace Dravilor.Biometria.Tests
         {
             Dispose();
             Assert.ThrowsAny<WebSocketException>(() => Enviar("1|ANSI"));
+        }
+
+        [Fact]
+        public void OutraMaquinaNaoConecta()
+        {
+            var endereco = NetworkInterface.GetAllNetworkInterfaces().SelectMany(i => i.GetIPProperties().UnicastAddresses).First(u => u.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(u.Address)).Address;
+            Assert.ThrowsAny<WebSocketException>(() => Enviar("9", endereco.ToString()));
         }
 
         [Fact]
